@@ -449,7 +449,7 @@ namespace PrileDex
         }
         private void btn_stop_Click_1(object sender, EventArgs e)
         {
-
+            Define.bStop = true;
         }
         #endregion
 
