@@ -4,7 +4,8 @@
 Opens a pseudo-terminal in raw mode, links the path given as its argument to the terminal's
 device, and answers fmMain's in-system-programming (ISP) frames as the chip would, until it is
 killed. It keeps a flash of 512 KiB at 0x04000000 (erased bytes are 0xFF) and a table of 32-bit
-registers, and prints one line for each frame or text line it handles.
+registers, and prints one line for each frame or text line it handles. Like the chip, it takes
+a moment (PAGE_PROGRAM_TIME) to program a page.
 
 Usage: python3 stubs/isp_device.py /tmp/ttyISP
 """
@@ -12,10 +13,12 @@ import os
 import pty
 import signal
 import sys
+import time
 import tty
 
 FLASH_BASE = 0x04000000
 FLASH_SIZE = 512 * 1024
+PAGE_PROGRAM_TIME = 0.003  # seconds the chip takes to program a page
 ACK = bytes([0xFF, 0x00, 0x00, 0x00])
 CHECKSUM_ERROR = bytes([0xFF, 0x10, 0x00, 0x00])
 NAMES = {0x01: "read", 0x02: "write", 0x03: "checksum", 0x05: "program", 0x06: "init/erase", 0x80: "erase all"}
@@ -60,6 +63,7 @@ class Device:
         elif cmd == 0x05:
             offset = addr - FLASH_BASE
             self.flash[offset:offset + len(data)] = data
+            time.sleep(PAGE_PROGRAM_TIME)
         elif cmd == 0x80 or (cmd == 0x06 and addr == 3):
             self.flash[:] = b"\xff" * FLASH_SIZE
         return ACK
