@@ -53,6 +53,11 @@ namespace PrileDex.Tests
             StartDevice();
             Port.PortName = PortPath;
             Port.Open();
+            // Off the screen, so that the X server sends no Expose events for the form: under
+            // Mono, the worker's Application.DoEvents handles those for the UI thread's windows,
+            // and that races with the UI thread's own painting.
+            Form.StartPosition = FormStartPosition.Manual;
+            Form.Location = new System.Drawing.Point(-2000, -2000);
             Form.Show();
         }
 
@@ -73,6 +78,7 @@ namespace PrileDex.Tests
             Form.Hide();
             if (device != null && !device.HasExited) device.Kill();
             device?.WaitForExit();
+            File.Delete(PortPath);
         }
     }
 }
