@@ -47,6 +47,9 @@ namespace PrileDex.Tests
             for (int i = 0; i < 100 && !File.Exists(PortPath); i++) Thread.Sleep(100);
         }
 
+        /// <summary>Sends a signal such as STOP or CONT to the stand-in.</summary>
+        protected void SignalDevice(string signal) => Process.Start("kill", "-" + signal + " " + device.Id).WaitForExit();
+
         /// <summary>Opens the port on the stand-in as the COM dialog would, then shows the form.</summary>
         protected void ShowWithPortOpen()
         {

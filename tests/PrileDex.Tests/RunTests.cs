@@ -122,14 +122,19 @@ namespace PrileDex.Tests
             {
                 if (!Log.Contains("Program Memory Block ...")) return;
                 timer.Stop();
+                // The page program that is under way ignores Define.bStop: a paused device holds
+                // it there, so the worker cannot run on to "completed" before the UI thread aborts it.
+                SignalDevice("STOP");
                 Press(Keys.F12);
             };
             timer.Start();
 
             Program(WriteImage(300 * 1024));
+            SignalDevice("CONT");
 
             AssertInOrder(Log, "Program Memory Block ...", "Stop Time", "Total Time", "D/L Stop");
             Assert.DoesNotContain("completed", Log);
+            Assert.DoesNotContain(": NG", Log);
             // The aborted worker shows its exception in a MessageBox on its own thread.
             var worker = (Thread)Get("Thread_Func");
             for (int i = 0; i < 100 && worker.IsAlive; i++)
