@@ -759,9 +759,7 @@ namespace PrileDex
                     {
                         goto ABC;
                     }
-                    Application.DoEvents();
                 }
-                Application.DoEvents();
             } while (!((Timeout > dTimeout_Initial)));
             // Reached only after the deadline, since the loop has no other exit. The label below
             // is entered only from the goto.
@@ -823,9 +821,7 @@ namespace PrileDex
                     {
                         goto ABC;
                     }
-                    Application.DoEvents();
                 }
-                Application.DoEvents();
             } while (!((Timeout > dTimeout_Initial)));
             if (Timeout > dTimeout_Initial)
             {
@@ -1171,9 +1167,7 @@ namespace PrileDex
                         bResult = true;
                         goto ABC;
                     }
-                    Application.DoEvents();
                 }
-                Application.DoEvents();
             } while (!((Timeout > dTimeout_PageLock) || (Define.bStop == true)));
             if (Timeout > dTimeout_PageLock)
             {
@@ -1863,13 +1857,11 @@ namespace PrileDex
 
                     serialPort.Read(bData, 0, iDataLen);
                     bData_List.AddRange(bData);
-                    Application.DoEvents();
                 }
                 if (bData_List.Count == 9)
                 {
                     goto ABC;
                 }
-                Application.DoEvents();
             } while (!(Timeout > dTimeout_Ping));
             if (Timeout > dTimeout_Remap)
             {
@@ -1996,13 +1988,11 @@ namespace PrileDex
 
                     serialPort.Read(bData, 0, iDataLen);
                     bData_List.AddRange(bData);
-                    Application.DoEvents();
                 }
                 if (bData_List.Count == 4)
                 {
                     goto ABC;
                 }
-                Application.DoEvents();
             } while (!(Timeout > dTimeout_Initial));
             if (Timeout > dTimeout_Initial)
             {
@@ -2051,13 +2041,11 @@ namespace PrileDex
 
                     serialPort.Read(bData, 0, iDataLen);
                     bData_List.AddRange(bData);
-                    Application.DoEvents();
                 }
                 if (bData_List.Count == 9)
                 {
                     goto ABC;
                 }
-                Application.DoEvents();
             } while (Timeout < dTimeout_Verify);
             if (Timeout > dTimeout_Verify)
             {
@@ -2078,7 +2066,6 @@ namespace PrileDex
                             // 32-bit words little-endian, summed with wrap-around (unchecked int).
                             // The page length must be a multiple of 4.
                             iPageSum += bPage_List[i + 3] << 24 | bPage_List[i + 2] << 16 | bPage_List[i + 1] << 8 | bPage_List[i];
-                            Application.DoEvents();
                         }
 
                         // The device sends its sum little-endian in reply bytes 4..7.
@@ -2123,13 +2110,11 @@ namespace PrileDex
 
                     serialPort.Read(bData, 0, iDataLen);
                     bData_List.AddRange(bData);
-                    Application.DoEvents();
                 }
                 if (bData_List.Count == DL_PageSize + 5)
                 {
                     goto ABC;
                 }
-                Application.DoEvents();
             } while ((Timeout < dTimeout_PageRead) && (Define.bStop == false));
             if (Timeout > dTimeout_PageRead) return bResult;
             ABC:;
@@ -2144,7 +2129,6 @@ namespace PrileDex
                     for (int i = 0; i < DL_PageSize; i++)
                     {
                         bFlash_Data[i] = bData_List[4 + i];
-                        Application.DoEvents();
                     }
                     bResult = true;
                 }
@@ -2361,9 +2345,7 @@ namespace PrileDex
                     {
                         goto ABC;
                     }
-                    Application.DoEvents();
                 }
-                Application.DoEvents();
             } while (!(Timeout > dTimeout_Program));
             if (Timeout > dTimeout_Program)
             {
@@ -2462,7 +2444,6 @@ namespace PrileDex
                         }
                     }
                     else break;
-                    Application.DoEvents();
                 }
 
                 #region Initial
@@ -2479,7 +2460,6 @@ namespace PrileDex
                         }
                     }
                     else break;
-                    Application.DoEvents();
                 }
                 // A one-second settle after init, before the erase request is sent.
                 Thread.Sleep(1000);
@@ -2503,7 +2483,6 @@ namespace PrileDex
                             }
                             else bRetry = true;
                         }
-                        Application.DoEvents();
                         // bRetry is set only by a failed non-final attempt. A success leaves it
                         // false and ends the loop; a failure resets it and tries again.
                         if (bRetry == false)
@@ -2529,7 +2508,6 @@ namespace PrileDex
                             else bRetry = true;
                         }
 
-                        Application.DoEvents();
 
                         if (bRetry == false)
                         {
@@ -2574,7 +2552,6 @@ namespace PrileDex
                             if (i > 0) UpdateRichTextBox(richTextBox1, "Write Page" + Download_Page_Index.ToString() + ": Retry " + (i + 1).ToString(), 1);
                             break;
                         }
-                        Application.DoEvents();
                     }
                     #endregion
                     UpdateProgress(progressBar_Status, Total_Download_Page_Count);
@@ -2586,7 +2563,6 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                    Application.DoEvents();
                 } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Program Info Block ... Done", 1);
                 #endregion
@@ -2618,7 +2594,6 @@ namespace PrileDex
                             if (i > 0) UpdateRichTextBox(richTextBox1, "Verify Page" + Download_Page_Index.ToString() + ": Retry " + (i + 1).ToString(), 1);
                             break;
                         }
-                        Application.DoEvents();
                     }
                     #endregion
 
@@ -2630,7 +2605,6 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                    Application.DoEvents();
                 } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Verify Info. Block ... Done", 1);
                     #endregion
@@ -2667,7 +2641,6 @@ namespace PrileDex
                             if (i > 0) UpdateRichTextBox(richTextBox1, "Write Page" + Download_Page_Index.ToString() + ": Retry " + (i + 1).ToString(), 1);
                             break;
                         }
-                        Application.DoEvents();
                     }
                     #endregion
                     UpdateProgress(progressBar_Status, Total_Download_Page_Count);
@@ -2678,7 +2651,6 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                    Application.DoEvents();
                 } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Program Memory Block ... Done", 1);
                 #endregion
@@ -2711,7 +2683,6 @@ namespace PrileDex
                             if (i > 0) UpdateRichTextBox(richTextBox1, "Verify Page" + Download_Page_Index.ToString() + ": Retry " + (i + 1).ToString(), 1);
                             break;
                         }
-                        Application.DoEvents();
                     }
                     #endregion
 
@@ -2723,7 +2694,6 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                    Application.DoEvents();
                 } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Verify Memory Block ... Done", 1);
                 UpdateRichTextBox(richTextBox1, "=== The D/L process has completed. ===", 5);
@@ -3425,7 +3395,6 @@ namespace PrileDex
                     UpdateLabel(label_DL_Status, "Dump Page: " + (progressBar_Status.Value + 1).ToString() + "/" + (8).ToString(), 3);
 
                     Thread.Sleep(iLoop_Delay);
-                    Application.DoEvents();
                 } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Dump Info. Block ... Done", 1);
                 #endregion
@@ -3471,7 +3440,6 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                    Application.DoEvents();
                 } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Dump Memory Block ... Done", 1);
                 #endregion
