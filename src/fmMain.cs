@@ -649,6 +649,7 @@ namespace PrileDex
                 }
             }
             btn_Load.Enabled = true;
+            this.Focus();
         }
         /// <summary>
         /// Checks the first little-endian word of page 0 of Dict_DownloadData against iDL_Magic;
