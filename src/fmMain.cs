@@ -3316,8 +3316,10 @@ namespace PrileDex
             }
             // The worker sets Define.bStop as its last statement, so it is normally finished by
             // now. Abort covers a thread still running.
+            // Join waits for an aborted worker's box, so that it and the log never use the X server at once.
             if (Thread_Func.IsAlive) Thread_Func.Abort();
             Program_Stop = DateTime.Now;
+            Thread_Func.Join();
 
             if (bResult_DL == true)
             {
@@ -3667,6 +3669,7 @@ namespace PrileDex
             }
             if (Thread_Func != null && Thread_Func.IsAlive) Thread_Func.Abort();
             Program_Stop = DateTime.Now;
+            if (Thread_Func != null) Thread_Func.Join();
             if (bResult_DL == true)
             {
                 UpdateRichTextBox(richTextBox1, "Stop Time: " + Program_Stop.ToString("yyyy-MM-dd HH-mm-ss"), 1);

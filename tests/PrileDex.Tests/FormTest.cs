@@ -56,11 +56,6 @@ namespace PrileDex.Tests
             StartDevice();
             Port.PortName = PortPath;
             Port.Open();
-            // Off the screen, so that the X server sends no Expose events for the form: the F12
-            // test's aborted worker opens its MessageBox on its own thread, and under Mono that
-            // thread and the UI thread's painting of the form both wait on the X server.
-            Form.StartPosition = FormStartPosition.Manual;
-            Form.Location = new System.Drawing.Point(-2000, -2000);
             Form.Show();
         }
 

@@ -126,27 +126,32 @@ namespace PrileDex.Tests
                 // it there, so the worker cannot run on to "completed" before the UI thread aborts it.
                 SignalDevice("STOP");
                 Press(Keys.F12);
+                // Program waits for the aborted worker, which shows its exception in a MessageBox
+                // on its own thread: this thread lets the device go on and closes the box.
+                new Thread(() =>
+                {
+                    for (int i = 0; i < 100; i++)
+                    {
+                        Thread.Sleep(100);
+                        for (int f = 0; f < Application.OpenForms.Count; f++)
+                        {
+                            Form box = Application.OpenForms[f];
+                            if (box == Form || !box.Visible) continue;
+                            SignalDevice("CONT");
+                            box.Invoke(new MethodInvoker(box.Close));
+                            return;
+                        }
+                    }
+                }) { IsBackground = true }.Start();
             };
             timer.Start();
 
             Program(WriteImage(300 * 1024));
-            SignalDevice("CONT");
 
+            Assert.False(((Thread)Get("Thread_Func")).IsAlive);
             AssertInOrder(Log, "Program Memory Block ...", "Stop Time", "Total Time", "D/L Stop");
             Assert.DoesNotContain("completed", Log);
             Assert.DoesNotContain(": NG", Log);
-            // The aborted worker shows its exception in a MessageBox on its own thread.
-            var worker = (Thread)Get("Thread_Func");
-            for (int i = 0; i < 100 && worker.IsAlive; i++)
-            {
-                Thread.Sleep(100);
-                for (int f = 0; f < Application.OpenForms.Count; f++)
-                {
-                    Form box = Application.OpenForms[f];
-                    if (box != Form && box.Visible) box.Invoke(new MethodInvoker(box.Close));
-                }
-            }
-            Assert.False(worker.IsAlive);
         }
     }
 }
