@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Threading;
-using System.Windows.Forms;
 using PrileDex;
 
 namespace PrileDex.Tests
