@@ -3356,9 +3356,8 @@ namespace PrileDex
         }
 
         /// <summary>
-        /// Dumps 8 info pages, then the memory area, into Dict_ReadBackFlashData. Both passes read
-        /// through bit 26 (0x04000000) and write to indices starting at 0, so the memory pass
-        /// overwrites the info pages in the dictionary.
+        /// Dumps 8 info pages, then the memory area that follows them, into Dict_ReadBackFlashData.
+        /// Both passes read through bit 26 (0x04000000); the memory pass goes on from index 8.
         /// </summary>
         private void FW_Dump_Magpie_E()
         {
@@ -3404,12 +3403,12 @@ namespace PrileDex
 
                 #region Dump Memory Area
 
-                // With DL_Size 520192 and 256-byte pages: 2032 - 8 = 2024 pages, ending at 256 ×
-                // 2024 = 518144.
-                Page_Address = 0;
-                Final_Address = (UInt32)(DL_PageSize * (DL_Size / DL_PageSize - 8));
+                // With DL_Size 520192 and 256-byte pages: pages 8..2031, 2032 - 8 = 2024 pages,
+                // ending at 256 × 2032 = 520192.
+                Page_Address = (UInt32)(DL_PageSize * 8);
+                Final_Address = (UInt32)(DL_PageSize * (DL_Size / DL_PageSize));
 
-                Download_Page_Index = 0;
+                Download_Page_Index = 8;
                 Total_Download_Page_Count = 0;
                 UpdateProgress_Initial(progressBar_Status, (DL_Size / DL_PageSize) - 8, 0, 1);
                 UpdateRichTextBox(richTextBox1, "Dump Memory Block ...", 1);

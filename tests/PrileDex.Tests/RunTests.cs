@@ -109,8 +109,10 @@ namespace PrileDex.Tests
             AssertInOrder(Log, "Dump Start", "Dump Info. Block ... Done", "Dump Memory Block ... Done", "Dump Stop");
             Assert.True((bool)Get("bResult_DL"));
             byte[] data = File.ReadAllBytes(dump);
-            Assert.Equal(518144, data.Length);
+            // The whole flash that the dump covers: the image, then the stand-in's erased pages.
+            Assert.Equal(520192, data.Length);
             Assert.Equal(Padded(image), data.Take(3072));
+            Assert.True(data.Skip(3072).All(b => b == 0xFF));
         }
 
         [Fact]
