@@ -391,6 +391,7 @@ namespace PrileDex
                     else if (bOS_Type == (int)OS_Type.Simplified)
                         sr = new StreamReader(logFileName, System.Text.Encoding.GetEncoding(sOS_Simplified_Model));
 
+                    using (sr)
                     if (sr != null)
                     {
                         String sLine;
@@ -496,13 +497,13 @@ namespace PrileDex
 
             if (encoding != null)
             {
-                // The source is opened for ReadWrite, so a read-only or locked file fails here
-                // with an exception to the caller.
-                FileStream fsRead = File.Open(sFilePath, FileMode.Open, FileAccess.ReadWrite);
+                // The source is opened for reading only; a locked file fails here with an exception
+                // to the caller.
+                using FileStream fsRead = File.Open(sFilePath, FileMode.Open, FileAccess.Read);
                 // The temporary file is written only when padding is needed. It is opened with
                 // OpenOrCreate, so old content beyond the new length would remain, which is why
                 // callers delete it first.
-                FileStream fsTemp = File.Open(sSaveResizebinPath + "\\TempBinFile.bin", FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                using FileStream fsTemp = File.Open(sSaveResizebinPath + "\\TempBinFile.bin", FileMode.OpenOrCreate, FileAccess.ReadWrite);
                 BinaryReader br = new BinaryReader(fsRead, encoding);
                 BinaryWriter bw = new BinaryWriter(fsTemp, encoding);
 
