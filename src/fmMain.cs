@@ -1519,7 +1519,7 @@ namespace PrileDex
                 if(!Pmu_Pass_Key(1074036844, 3030750855))
                 {
                     UpdateRichTextBox(richTextBox1, "Write pmu pass key fail !!!", 3);
-                    btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
+                    this.Invoke(new MethodInvoker(() => btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true));
                     return bResult;
                 }
                 else
@@ -1530,7 +1530,7 @@ namespace PrileDex
                 if(!Reg_Addr_Reboot(1074036840, 2))
                 {
                     UpdateRichTextBox(richTextBox1, "Auto reboot fail,Please restart manually. !!!", 3);
-                    btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
+                    this.Invoke(new MethodInvoker(() => btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true));
                 }
                 else
                     UpdateRichTextBox(richTextBox1, "Reboot ... Done\n", 1);
@@ -2557,7 +2557,7 @@ namespace PrileDex
                     }
                     #endregion
                     UpdateProgress(progressBar_Status, Total_Download_Page_Count);
-                    percent_Progress = progressBar_Status.Value / 2024;
+                    percent_Progress = progressBar_Status.Value + 1;
                     UpdateLabel(label_DL_Status, "Program Page:" + percent_Progress.ToString() + "/8", 3);
 
                     Page_Address = (UInt32)(Page_Address + DL_PageSize);
@@ -2709,6 +2709,7 @@ namespace PrileDex
             }
             catch (Exception ex)
             {
+                bResult_DL = false;
                 MessageBox.Show(ex.Message);
             }
 
@@ -3152,9 +3153,9 @@ namespace PrileDex
         /// </summary>
         private void btn_Program_Click(object sender, EventArgs e)
         {
-            // All run controls are disabled up front, and every early return below must re-enable
-            // them.
-            btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = false;
+            // All run controls and the hot keys are disabled up front, and every early return
+            // below must re-enable them.
+            bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = false;
             Int32 iLength = 0;
             bNoRebootCommand = cb_RebootCommand.Checked;
             #region Can Bus Initial
@@ -3173,7 +3174,7 @@ namespace PrileDex
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
+                bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
                 return;
             }
             #endregion
@@ -3186,7 +3187,7 @@ namespace PrileDex
                 if (textBox_FilePath.Text == String.Empty)
                 {
                     UpdateRichTextBox(richTextBox1, "Please choose D / L file !!!", 0);
-                    btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
+                    bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
                     return;
                 }
 
@@ -3196,7 +3197,7 @@ namespace PrileDex
                 if (iLength < 0)
                 {
                     UpdateRichTextBox(richTextBox1, "Please choose Bin file !!!", 0);
-                    btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
+                    bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
                     return;
                 }
 
@@ -3209,7 +3210,7 @@ namespace PrileDex
                         {
                             serialPort.Close();
                         }
-                        btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
+                        bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
                         return;
                     }
                 }
@@ -3257,7 +3258,7 @@ namespace PrileDex
             catch (Exception)
             {
                 UpdateRichTextBox(richTextBox1, "Please choose D / L file !!!", 0);
-                btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
+                bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
                 return;
             }
             #endregion
