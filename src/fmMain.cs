@@ -3201,6 +3201,8 @@ namespace PrileDex
                     return;
                 }
 
+                // The boot-mode wait ends early on Define.bStop, which the last run left set.
+                Define.bStop = false;
                 if (!bNoRebootCommand)
                 {
                     if (!Enter_boot_Mode())

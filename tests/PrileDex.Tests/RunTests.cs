@@ -69,6 +69,19 @@ namespace PrileDex.Tests
         }
 
         [Fact]
+        public void A_second_Program_waits_for_a_slow_boot_mode_reply()
+        {
+            Program(WriteImage(3000));
+            // The stand-in answers "reboot 0" half a second late.
+            SignalDevice("STOP");
+            new Thread(() => { Thread.Sleep(500); SignalDevice("CONT"); }) { IsBackground = true }.Start();
+            Press(Keys.F10);
+
+            Assert.DoesNotContain("Enter boot mode fail", Log);
+            Assert.Contains("=== The D/L process has completed. ===", Log);
+        }
+
+        [Fact]
         public void Program_with_Erase_All_and_Skip_Reboot_0_erases_all_and_sends_no_reboot_text()
         {
             Check("cb_EraseAll");
