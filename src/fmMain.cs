@@ -694,7 +694,7 @@ namespace PrileDex
             byte[] data = new byte[9 + 0];
 
             data[0] = (byte)VCISP_CMD.VCISP_CMD_INIT_ERASE_ALL;
-            data[1] = (byte)((int)0x00);
+            data[1] = 0x00;
             data[2] = (byte)((size >> 0) & 0xFF);
             data[3] = (byte)((size >> 8) & 0xFF);
             data[4] = type;
@@ -710,7 +710,7 @@ namespace PrileDex
             byte[] data = new byte[9 + 0];
 
             data[0] = (byte)VTISP_CMD.VTISP_CMD_VTEFC_INIT_ERASE;
-            data[1] = (byte)((int)0x00);
+            data[1] = 0x00;
             data[2] = (byte)((size >> 0) & 0xFF);
             data[3] = (byte)((size >> 8) & 0xFF);
             data[4] = type;
@@ -2565,7 +2565,7 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Program Info Block ... Done", 1);
                 #endregion
                 #region Verify Info Block
@@ -2607,7 +2607,7 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Verify Info. Block ... Done", 1);
                     #endregion
                 #region Progrma Memory
@@ -2653,7 +2653,7 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Program Memory Block ... Done", 1);
                 #endregion
                 #region Verify Memory
@@ -2696,7 +2696,7 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Verify Memory Block ... Done", 1);
                 UpdateRichTextBox(richTextBox1, "=== The D/L process has completed. ===", 5);
                 #endregion
@@ -2912,7 +2912,7 @@ namespace PrileDex
                     Download_Page_Index = Download_Page_Index + 1;
                     Thread.Sleep(iLoop_Delay);
                     Application.DoEvents();
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Program Memory Block ... Done", 1);
 				
                 Page_Address = FTEFC_MEMB_BASE;
@@ -2973,7 +2973,7 @@ namespace PrileDex
                     Download_Page_Index = Download_Page_Index + 1;
                     Thread.Sleep(iLoop_Delay);
                     Application.DoEvents();
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Verify Memory Block ... Done", 1);
                 #region Progrma Info Block
                 // Info block: image pages 0..3 written to four pages from FTEFC_INFB_BASE.
@@ -3071,7 +3071,7 @@ namespace PrileDex
                     Download_Page_Index = Download_Page_Index + 1;
                     Thread.Sleep(iLoop_Delay);
                     Application.DoEvents();
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Program Info Block ... Done", 1);
                 #endregion
 
@@ -3128,7 +3128,7 @@ namespace PrileDex
                     Download_Page_Index = Download_Page_Index + 1;
                     Thread.Sleep(iLoop_Delay);
                     Application.DoEvents();
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Verify Info. Block ... Done", 1);
                 if(!Reboot())
                 {
@@ -3328,14 +3328,14 @@ namespace PrileDex
             if (bResult_DL == true)
             {
                 UpdateRichTextBox(richTextBox1, "Stop Time: " + Program_Stop.ToString("yyyy-MM-dd HH:mm:ss"), 1);
-                totalSec = (double)(Program_Stop - Program_Start).TotalSeconds;
+                totalSec = (Program_Stop - Program_Start).TotalSeconds;
                 UpdateRichTextBox(richTextBox1, "Total Time(Sec): " + totalSec.ToString("0.00"), 1);
                 UpdateRichTextBox(richTextBox1, "======== D/L Stop ========", 1);
             }
             else
             {
                 UpdateRichTextBox(richTextBox1, "Stop Time: " + Program_Stop.ToString("yyyy-MM-dd HH:mm:ss"), 0);
-                totalSec = (double)(Program_Stop - Program_Start).TotalSeconds;
+                totalSec = (Program_Stop - Program_Start).TotalSeconds;
                 UpdateRichTextBox(richTextBox1, "Total Time(Sec): " + totalSec.ToString("0.00"), 0);
                 UpdateRichTextBox(richTextBox1, "======== D/L Stop ========", 0);
             }
@@ -3401,7 +3401,7 @@ namespace PrileDex
                     UpdateLabel(label_DL_Status, "Dump Page: " + (progressBar_Status.Value + 1).ToString() + "/" + (8).ToString(), 3);
 
                     Thread.Sleep(iLoop_Delay);
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Dump Info. Block ... Done", 1);
                 #endregion
 
@@ -3446,7 +3446,7 @@ namespace PrileDex
                     Total_Download_Page_Count += 1;
 
                     Thread.Sleep(iLoop_Delay);
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Dump Memory Block ... Done", 1);
                 #endregion
 
@@ -3511,7 +3511,7 @@ namespace PrileDex
 
                     Thread.Sleep(iLoop_Delay);
                     Application.DoEvents();
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Dump Memory Block ... Done", 1);
 
                 #endregion
@@ -3545,7 +3545,7 @@ namespace PrileDex
                     Download_Page_Index = Download_Page_Index + 1;
                     Thread.Sleep(iLoop_Delay);
                     Application.DoEvents();
-                } while (!((Page_Address >= (UInt32)(Final_Address)) || (Define.bStop == true)));
+                } while (!((Page_Address >= Final_Address) || (Define.bStop == true)));
                 UpdateRichTextBox(richTextBox1, "Dump Info. Block ... Done", 1);
                 #endregion
             }
@@ -3676,14 +3676,14 @@ namespace PrileDex
             if (bResult_DL == true)
             {
                 UpdateRichTextBox(richTextBox1, "Stop Time: " + Program_Stop.ToString("yyyy-MM-dd HH-mm-ss"), 1);
-                totalSec = (double)(Program_Stop - Program_Start).TotalSeconds;
+                totalSec = (Program_Stop - Program_Start).TotalSeconds;
                 UpdateRichTextBox(richTextBox1, "Total Time(Sec): " + totalSec.ToString("0.00"), 1);
                 UpdateRichTextBox(richTextBox1, "================= Dump Stop =================", 1);
             }
             else
             {
                 UpdateRichTextBox(richTextBox1, "Stop Time: " + Program_Stop.ToString("yyyy-MM-dd HH-mm-ss"), 0);
-                totalSec = (double)(Program_Stop - Program_Start).TotalSeconds;
+                totalSec = (Program_Stop - Program_Start).TotalSeconds;
                 UpdateRichTextBox(richTextBox1, "Total Time(Sec): " + totalSec.ToString("0.00"), 0);
                 UpdateRichTextBox(richTextBox1, "================= Dump Stop =================", 0);
             }
