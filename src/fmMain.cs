@@ -770,11 +770,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x00) && (bData_List[3] == 0x00))
                 {
                     bResult = true;
@@ -830,11 +827,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x00) && (bData_List[3] == 0x00))
                 {
                     bResult = true;
@@ -1082,11 +1076,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00)) bResult = true;
             }
 
@@ -1131,8 +1122,7 @@ namespace PrileDex
             return bResult;
         }
         /// <summary>
-        /// Succeeds as soon as 4 or more bytes arrive, whatever their content. The text collected
-        /// in ss is not checked.
+        /// Succeeds as soon as 4 or more bytes arrive, whatever their content.
         /// </summary>
         private Boolean Reg_Addr_Reboot(uint Addr, uint TestKey)
         {
@@ -1145,7 +1135,6 @@ namespace PrileDex
 
             DateTime timeNow, timeStart;
             Double Timeout = 0.00;
-            String ss = String.Empty;
             serialPort.DiscardInBuffer();
             serialPort.DiscardOutBuffer();
             buff = Pkt_WDT_Write(Addr, TestKey);
@@ -1163,7 +1152,6 @@ namespace PrileDex
 
                     serialPort.Read(bData, 0, iDataLen);
                     bData_List.AddRange(bData);
-                    ss += System.Text.Encoding.Default.GetString(bData, 0, iDataLen);
                     if (bData_List.Count >= 4)
                     {
                         bResult = true;
@@ -1186,7 +1174,6 @@ namespace PrileDex
         {
             Boolean bResult = false;
             int iDataLen;
-            List<Byte> bData_List = new List<Byte>();
             DateTime timeNow, timeStart;
             Double Timeout = 0.00;
             String richTextBox8_Text = String.Empty, sValue = String.Empty;
@@ -1213,7 +1200,6 @@ namespace PrileDex
 
             // A short pause before polling so the first reply bytes are already buffered.
             Thread.Sleep(50);
-            bData_List.Clear();
             timeStart = DateTime.Now;
             do
             {
@@ -1225,7 +1211,6 @@ namespace PrileDex
                     byte[] bData = new byte[iDataLen];
 
                     serialPort.Read(bData, 0, iDataLen);
-                    bData_List.AddRange(bData);
                     richTextBox8_Text += System.Text.Encoding.Default.GetString(bData, 0, iDataLen);
                     Application.DoEvents();
                 }
@@ -1304,10 +1289,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00))
                 {
                     bResult = true;
@@ -1433,12 +1416,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 9)
             {
-                sValue = string.Empty;
-
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x01) && (bData_List[3] == 0x00))
                 {
                     if (bData_List[bData_List.Count - 1] == do_checksum(bData_List.ToArray(), 4))
@@ -1496,11 +1475,8 @@ namespace PrileDex
             } while (!((Timeout > dTimeout_Dummy) || (Define.bStop == true)));
             if (Timeout > dTimeout_Dummy) return bResult;
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00)) bResult = true;
             }
             return bResult;
@@ -1591,11 +1567,8 @@ namespace PrileDex
                 return bResult;
             ABC:;
 
-            String sValue;
-
             if (bData_List.Count == 20)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xC0) && (bData_List[1] == 0x11) && (bData_List[2] == 0x40) && (bData_List[3] == 0x00) && (bData_List[4] == 0x0E) && (bData_List[5] == 0x06) && (bData_List[6] == 0x30) && (bData_List[7] == 0x00) && (bData_List[8] == 0x0A))
                 {
                     bResult = true;
@@ -1663,10 +1636,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00))
                 {
                     bResult = true;
@@ -1940,12 +1911,8 @@ namespace PrileDex
             } while (!(Timeout > dTimeout_GetPlatform));
             if (Timeout > dTimeout_GetPlatform) return iResult;
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 9)
             {
-                sValue = string.Empty;
-
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x01) && (bData_List[3] == 0x00))
                 {
                     if (bData_List[bData_List.Count - 1] == do_checksum(bData_List.ToArray(), 4))
@@ -2001,10 +1968,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if (bData_List[0] == 0xFF && bData_List[1] == 0x00 && bData_List[2] == 0x00 && bData_List[3] == 0x00)
                 {
                     bResult = true;
@@ -2299,11 +2264,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00)) bResult = true;
             }
 
@@ -2354,11 +2316,8 @@ namespace PrileDex
                 return bResult;
             }
             ABC:;
-            String sValue;
-
             if (bData_List.Count == 4)
             {
-                sValue = string.Empty;
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x00) && (bData_List[3] == 0x00))
                     bResult = true;
             }
@@ -2424,9 +2383,8 @@ namespace PrileDex
         private void FW_Program_Sirius()
         {
             UInt32 Page_Address, Final_Address;
-            int Download_Page_Index = 0, Total_Download_Page_Count = 0, Remap_Value = 0;
+            int Download_Page_Index = 0, Total_Download_Page_Count = 0;
             float percent_Progress = 0;
-            Dictionary<int, Byte[]> Retry_Read_Data = new Dictionary<int, Byte[]>();
             Boolean bRetry = false;
             bSector =false;
 
@@ -2437,7 +2395,7 @@ namespace PrileDex
                 // and aborts; a success breaks out of the loop.
                 for (int i = 0; i < iRetry; i++)
                 {
-                    if ((Remap_Value = Sirius_GetRemap()) == -1)
+                    if (Sirius_GetRemap() == -1)
                     {
                         if (i == (iRetry - 1))
                         {
@@ -3469,7 +3427,7 @@ namespace PrileDex
             {
                 UInt32 Page_Address, Final_Address;
                 int Flash_Address_Offset;
-                int Download_Page_Index = 0, Total_Download_Page_Count = 0;
+                int Download_Page_Index = 0;
 
                 #region Dump Memory Block
                 Page_Address = FTEFC_MEMB_BASE;
@@ -3477,7 +3435,6 @@ namespace PrileDex
 
                 Flash_Address_Offset = 4;
                 Download_Page_Index = 0;
-                Total_Download_Page_Count = 0;
                 UpdateProgress_Initial(progressBar_Status, (DL_Size / DL_PageSize) - 4, 0, 1);
                 UpdateRichTextBox(richTextBox1, "Dump Memory Block ...", 1);
                 do
