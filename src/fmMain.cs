@@ -1094,10 +1094,10 @@ namespace PrileDex
             serialPort.DiscardInBuffer();
             serialPort.DiscardOutBuffer();
             buff = Pkt_WDT_Write(Addr, TestKey);
-            for (int iLength = 0; iLength < buff.Length; iLength++)
+            for (int i = 0; i < buff.Length; i++)
             {
                 byte[] buff1 = new byte[1];
-                buff1[0] = buff[iLength];
+                buff1[0] = buff[i];
                 serialPort.Write(buff1, 0, 1);
                 Thread.Sleep(iCommandDelay);
             }
@@ -1176,7 +1176,7 @@ namespace PrileDex
             int iDataLen;
             DateTime timeNow, timeStart;
             Double Timeout = 0.00;
-            String richTextBox8_Text = String.Empty, sValue = String.Empty;
+            String sReceived = String.Empty, sValue = String.Empty;
             serialPort.DiscardInBuffer();
             serialPort.DiscardOutBuffer();
 
@@ -1190,10 +1190,10 @@ namespace PrileDex
             sValue = "reboot 0\r";
             Byte[] sendData = System.Text.Encoding.Default.GetBytes(sValue);
 
-            for (int iLength = 0; iLength < sendData.Length; iLength++)
+            for (int i = 0; i < sendData.Length; i++)
             {
                 byte[] buff1 = new byte[1];
-                buff1[0] = sendData[iLength];
+                buff1[0] = sendData[i];
                 serialPort.Write(buff1, 0, 1);
                 Thread.Sleep(iCommandDelay);
             }
@@ -1211,12 +1211,12 @@ namespace PrileDex
                     byte[] bData = new byte[iDataLen];
 
                     serialPort.Read(bData, 0, iDataLen);
-                    richTextBox8_Text += System.Text.Encoding.Default.GetString(bData, 0, iDataLen);
+                    sReceived += System.Text.Encoding.Default.GetString(bData, 0, iDataLen);
                     Application.DoEvents();
                 }
                 // Matching is done on everything received so far, so the marker may arrive split
                 // across several reads.
-                if ((richTextBox8_Text.Contains("GALVEVIA")) || (richTextBox8_Text.Contains("Ready")))
+                if ((sReceived.Contains("GALVEVIA")) || (sReceived.Contains("Ready")))
                 {
                     bResult = true;
                     goto ABC;
@@ -1669,10 +1669,10 @@ namespace PrileDex
             buff = Pkt_Read(0x06000000, 1);
 
             Thread.Sleep(500);
-            for (int iLength = 0; iLength < buff.Length; iLength++)
+            for (int i = 0; i < buff.Length; i++)
             {
                 byte[] buff1 = new byte[1];
-                buff1[0] = buff[iLength];
+                buff1[0] = buff[i];
                 serialPort.Write(buff1, 0, 1);
                 Thread.Sleep(iCommandDelay);
             }
@@ -3114,7 +3114,7 @@ namespace PrileDex
             // All run controls and the hot keys are disabled up front, and every early return
             // below must re-enable them.
             bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = false;
-            Int32 iLength = 0;
+            Int32 iBinIndex = 0;
             bNoRebootCommand = cb_RebootCommand.Checked;
             #region Can Bus Initial
 
@@ -3151,8 +3151,8 @@ namespace PrileDex
 
                 // Only checks that ".bin" appears somewhere in the path, not that the path ends
                 // with it.
-                iLength = textBox_FilePath.Text.IndexOf(".bin");
-                if (iLength < 0)
+                iBinIndex = textBox_FilePath.Text.IndexOf(".bin");
+                if (iBinIndex < 0)
                 {
                     UpdateRichTextBox(richTextBox1, "Please choose Bin file !!!", 0);
                     bHot_Key = btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true;
