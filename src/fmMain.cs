@@ -759,7 +759,7 @@ namespace PrileDex
                     // fails.
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                 }
             } while (!((Timeout > dTimeout_Initial)));
@@ -769,7 +769,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x00) && (bData_List[3] == 0x00))
@@ -818,7 +818,7 @@ namespace PrileDex
 
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                 }
             } while (!((Timeout > dTimeout_Initial)));
@@ -826,7 +826,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x00) && (bData_List[3] == 0x00))
@@ -1065,7 +1065,7 @@ namespace PrileDex
 
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                     Application.DoEvents();
                 }
@@ -1075,7 +1075,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00)) bResult = true;
@@ -1155,7 +1155,7 @@ namespace PrileDex
                     if (bData_List.Count >= 4)
                     {
                         bResult = true;
-                        goto ABC;
+                        goto CheckReply;
                     }
                 }
             } while (!((Timeout > dTimeout_PageLock) || (Define.bStop == true)));
@@ -1163,7 +1163,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             return bResult;
         }
         /// <summary>
@@ -1219,7 +1219,7 @@ namespace PrileDex
                 if ((sReceived.Contains("GALVEVIA")) || (sReceived.Contains("Ready")))
                 {
                     bResult = true;
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while (!((Timeout > dTimeout_PageLock) || (Define.bStop == true)));
@@ -1227,7 +1227,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             return bResult;
         }
         /// <summary>
@@ -1279,7 +1279,7 @@ namespace PrileDex
                 }
                 if (bData_List.Count == 4)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while (!((Timeout > dTimeout_Ping)));
@@ -1288,7 +1288,7 @@ namespace PrileDex
 
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00))
@@ -1334,12 +1334,12 @@ namespace PrileDex
 
                 if (bData_List.Count == 9)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while (Timeout < dTimeout_Check);
             if (Timeout > dTimeout_Check) return -1;
-            ABC:;
+            CheckReply:;
 
             if (bData_List.Count == 9)
             {
@@ -1405,7 +1405,7 @@ namespace PrileDex
 
                 if (bData_List.Count == 9)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             }
@@ -1415,7 +1415,7 @@ namespace PrileDex
                 iGetValue = -1;
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 9)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x01) && (bData_List[3] == 0x00))
@@ -1467,14 +1467,14 @@ namespace PrileDex
 
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                     Application.DoEvents();
                 }
                 Application.DoEvents();
             } while (!((Timeout > dTimeout_Dummy) || (Define.bStop == true)));
             if (Timeout > dTimeout_Dummy) return bResult;
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00)) bResult = true;
@@ -1556,7 +1556,7 @@ namespace PrileDex
 
                     if (bData_List.Count == 20)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                     Application.DoEvents();
                 }
@@ -1565,7 +1565,7 @@ namespace PrileDex
             } while (!(Timeout > dTimeout_GetUpgradeCodeVersion));
             if (Timeout > dTimeout_GetUpgradeCodeVersion)
                 return bResult;
-            ABC:;
+            CheckReply:;
 
             if (bData_List.Count == 20)
             {
@@ -1626,7 +1626,7 @@ namespace PrileDex
                 }
                 if (bData_List.Count == 4)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while (!((Timeout > dTimeout_Ping) || (Define.bStop == true)));
@@ -1635,7 +1635,7 @@ namespace PrileDex
 
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00))
@@ -1695,7 +1695,7 @@ namespace PrileDex
                 }
                 if (bData_List.Count == 9)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while (!((Timeout > dTimeout_Ping) || (Define.bStop == true)));
@@ -1705,7 +1705,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if(bData_List.Count == 9)
             {              
                 if(bData_List[4] == 0x00 && bData_List[5] == 0xFC && bData_List[6] == 0x01 && bData_List[7] == 0x20)
@@ -1759,7 +1759,7 @@ namespace PrileDex
                 }
                 if (bData_List.Count == 9)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while (!((Timeout > dTimeout_Ping) || (Define.bStop == true)));
@@ -1767,7 +1767,7 @@ namespace PrileDex
             {
                 return  iResult;
             }
-            ABC:;
+            CheckReply:;
             
             String ss;
 
@@ -1833,14 +1833,14 @@ namespace PrileDex
                 }
                 if (bData_List.Count == 9)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
             } while (!(Timeout > dTimeout_Ping));
             if (Timeout > dTimeout_Remap)
             {
                 return iResult;
             }
-            ABC:;
+            CheckReply:;
 
             String ss;
 
@@ -1905,12 +1905,12 @@ namespace PrileDex
 
                 if (bData_List.Count == 9)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while (!(Timeout > dTimeout_GetPlatform));
             if (Timeout > dTimeout_GetPlatform) return iResult;
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 9)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x01) && (bData_List[3] == 0x00))
@@ -1960,14 +1960,14 @@ namespace PrileDex
                 }
                 if (bData_List.Count == 4)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
             } while (!(Timeout > dTimeout_Initial));
             if (Timeout > dTimeout_Initial)
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if (bData_List[0] == 0xFF && bData_List[1] == 0x00 && bData_List[2] == 0x00 && bData_List[3] == 0x00)
@@ -2011,14 +2011,14 @@ namespace PrileDex
                 }
                 if (bData_List.Count == 9)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
             } while (Timeout < dTimeout_Verify);
             if (Timeout > dTimeout_Verify)
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
 
             if (bData_List.Count == 9)
             {
@@ -2080,11 +2080,11 @@ namespace PrileDex
                 }
                 if (bData_List.Count == DL_PageSize + 5)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
             } while ((Timeout < dTimeout_PageRead) && (Define.bStop == false));
             if (Timeout > dTimeout_PageRead) return bResult;
-            ABC:;
+            CheckReply:;
 
             if (bData_List.Count == DL_PageSize + 5)
             {
@@ -2136,12 +2136,12 @@ namespace PrileDex
                 }
                 if (bData_List.Count == DL_PageSize + 5)
                 {
-                    goto ABC;
+                    goto CheckReply;
                 }
                 Application.DoEvents();
             } while ((Timeout < dTimeout_PageRead) && (Define.bStop == false));
             if (Timeout > dTimeout_PageRead) return bResult;
-            ABC:;
+            CheckReply:;
 
             if (bData_List.Count == DL_PageSize + 5)
             {
@@ -2205,14 +2205,14 @@ namespace PrileDex
 
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                     Application.DoEvents();
                 }
                 Application.DoEvents();
             } while ((Timeout < dTimeout_Program) && (Define.bStop == false));
             if (Timeout > dTimeout_Program) return bResult;
-            ABC:;
+            CheckReply:;
 
             if (bData_List.Count == 4)
             {
@@ -2253,7 +2253,7 @@ namespace PrileDex
 
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                     Application.DoEvents();
                 }
@@ -2263,7 +2263,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] + bData_List[2] + bData_List[3] == 0x00)) bResult = true;
@@ -2307,7 +2307,7 @@ namespace PrileDex
 
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                 }
             } while (!(Timeout > dTimeout_Program));
@@ -2315,7 +2315,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
             if (bData_List.Count == 4)
             {
                 if ((bData_List[0] == 0xFF) && (bData_List[1] == 0x00) && (bData_List[2] == 0x00) && (bData_List[3] == 0x00))
@@ -2355,7 +2355,7 @@ namespace PrileDex
 
                     if (bData_List.Count == 4)
                     {
-                        goto ABC;
+                        goto CheckReply;
                     }
                     Application.DoEvents();
                 }
@@ -2365,7 +2365,7 @@ namespace PrileDex
             {
                 return bResult;
             }
-            ABC:;
+            CheckReply:;
 
             if (bData_List.Count == 4)
             {
