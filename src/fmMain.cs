@@ -87,7 +87,8 @@ namespace PrileDex
 
 		#region DL 共用Address
         /// <summary>
-        /// Register read by the remap queries. Only bits 24..27 of its value are reported.
+        /// Register read by the remap queries, of which only bits 24..27 are reported, and written
+        /// by Reboot.
         /// </summary>
         private UInt32 uRemap_Addr = 0x40048068;
         private UInt32 uPlateform_Addr = 0x26B0;
@@ -134,8 +135,8 @@ namespace PrileDex
 
         #region ISP Command
         /// <summary>
-        /// Command byte placed at offset 0 of every ISP request. Only ERASE_ALL from this set is
-        /// used directly; the other packet builders write their command bytes as literals.
+        /// Command byte placed at offset 0 of every ISP request. The packet builders take it from
+        /// this set, and the init and partial-erase requests from VTISP_CMD.
         /// </summary>
         private enum VCISP_CMD : int
         {
@@ -868,7 +869,7 @@ namespace PrileDex
         {
             byte[] data = new byte[DL_PageSize + 9];
 
-            data[0] = 0x02;
+            data[0] = (byte)VCISP_CMD.VCISP_CMD_WORD_WRITE;
             data[1] = 0x00;
             // size is a count of 32-bit words. Callers pass DL_PageSize / 4, which is 64 (0x40)
             // for 256-byte pages.
@@ -892,7 +893,7 @@ namespace PrileDex
         {
             byte[] data = new byte[DL_PageSize + 9];
 
-            data[0] = 0x05;
+            data[0] = (byte)VCISP_CMD.VCISP_CMD_PAGE_PROGRAM;
             data[1] = 0x00;
             data[2] = (byte)((size >> 0) & 0xFF);
             data[3] = (byte)((size >> 8) & 0xFF);
@@ -918,7 +919,7 @@ namespace PrileDex
         {
             byte[] data1 = new byte[9 + 4];
 
-            data1[0] = 0x02;
+            data1[0] = (byte)VCISP_CMD.VCISP_CMD_WORD_WRITE;
             data1[1] = 0x00;
             data1[2] = 0x01;
             data1[3] = 0x00;
@@ -941,7 +942,7 @@ namespace PrileDex
         {
             byte[] data1 = new byte[9 + 4];
 
-            data1[0] = 0x02;
+            data1[0] = (byte)VCISP_CMD.VCISP_CMD_WORD_WRITE;
             data1[1] = 0x00;
             data1[2] = 0x01;
             data1[3] = 0x00;
@@ -964,7 +965,7 @@ namespace PrileDex
         {
             byte[] data = new byte[9 + 0];
 
-            data[0] = 0x01;
+            data[0] = (byte)VCISP_CMD.VCISP_CMD_WORD_READ;
             data[1] = 0x00;
             data[2] = (byte)((size >> 0) & 0xFF);
             data[3] = (byte)((size >> 8) & 0xFF);
@@ -983,7 +984,7 @@ namespace PrileDex
         {
             byte[] data = new byte[9 + 0];
 
-            data[0] = 0x03;
+            data[0] = (byte)VCISP_CMD.VCISP_CMD_READ_CHECKSUM;
             data[1] = 0x00;
             data[2] = (byte)((size >> 0) & 0xFF);
             data[3] = (byte)((size >> 8) & 0xFF);
@@ -1001,7 +1002,7 @@ namespace PrileDex
         {
             byte[] data = new byte[9 + 0];
 
-            data[0] = 0x06;
+            data[0] = (byte)VTISP_CMD.VTISP_CMD_VTEFC_INIT_ERASE;
             data[1] = 0x00;
             data[2] = (byte)((size >> 0) & 0xFF);
             data[3] = (byte)((size >> 8) & 0xFF);
@@ -1019,7 +1020,7 @@ namespace PrileDex
         {
             byte[] data = new byte[9 + 0];
 
-            data[0] = 0x06;
+            data[0] = (byte)VTISP_CMD.VTISP_CMD_VTEFC_INIT_ERASE;
             data[1] = 0x00;
             data[2] = (byte)((size >> 0) & 0xFF);
             data[3] = (byte)((size >> 8) & 0xFF);
@@ -1503,7 +1504,7 @@ namespace PrileDex
                     
                 // Gives the device time to accept the pass key before the reboot register write.
                 Thread.Sleep(100);
-                if(!Reg_Addr_Reboot(1074036840, 2))
+                if(!Reg_Addr_Reboot(uRemap_Addr, 2))
                 {
                     UpdateRichTextBox(richTextBox1, "Auto reboot fail,Please restart manually. !!!", 3);
                     this.Invoke(new MethodInvoker(() => btn_Program.Enabled = btn_Load.Enabled = btn_GetFlash.Enabled = cb_EraseAll.Enabled = cb_RebootCommand.Enabled = true));
