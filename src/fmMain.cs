@@ -3224,7 +3224,6 @@ namespace PrileDex
             }
             #endregion
             #region Arrangement Data
-            bHot_Key = false;
             // Define.bStop must be false before the worker starts, or the wait loop below would
             // return at once.
             Define.bStop = false; bResult_DL = true;
@@ -3279,7 +3278,8 @@ namespace PrileDex
             }
             // The worker sets Define.bStop as its last statement, so it is normally finished by
             // now. Abort covers a thread still running.
-            // Join waits for an aborted worker's box, so that it and the log never use the X server at once.
+            // Join waits for an aborted worker's box, so that it and the log never use the X server
+            // at once.
             if (Thread_Func.IsAlive) Thread_Func.Abort();
             Program_Stop = DateTime.Now;
             Thread_Func.Join();
